@@ -1,0 +1,88 @@
+using System;
+using AppKit;
+
+namespace IxsaZa
+{
+	/// <summary>
+	/// Immutable snapshot view of one NSScreen; sizes are truncated to whole points.
+	/// </summary>
+	public class Screen
+	{
+		private readonly NSScreen screen;
+
+		public static int Count
+		{
+			get { return NSScreen.Screens.Length; }
+		}
+
+		/// <summary>
+		/// Accepts 0 through Count - 1; anything else throws ArgumentException.
+		/// </summary>
+		public static Screen GetScreen(int index)
+		{
+			if (index < 0 || index > NSScreen.Screens.Length - 1)
+				throw new ArgumentException("Invalid value for index parameter");
+
+			return new Screen(NSScreen.Screens[index]);
+		}
+
+		public static Screen MainScreen
+		{
+			get { return new Screen(NSScreen.MainScreen); }
+		}
+
+		private Screen(NSScreen screen)
+		{
+			this.screen = screen;
+		}
+
+		public double ScaleFactor
+		{
+			get { return (double)screen.BackingScaleFactor; }
+		}
+
+		public int Width
+		{
+			get { return (int)screen.Frame.Width; }
+
+		}
+		public int Height
+		{
+			get { return (int)screen.Frame.Height; }
+		}
+
+		public int Left
+		{
+			get { return (int)screen.Frame.GetMinX(); }
+		}
+
+		public int Top
+		{
+			// Algebraically equals -MinY of the frame, the Y origin negated; for a frame at Y = 0
+			// this is 0.
+			get { return (int)(screen.Frame.Height - (screen.Frame.GetMinY() + screen.Frame.Height)); }
+		}
+
+		public int AvailableWidth
+		{
+			get { return (int)screen.VisibleFrame.Width; }
+		}
+
+		public int AvailableHeight
+		{
+			get { return (int)screen.VisibleFrame.Height; }
+		}
+
+		public int AvailableLeft
+		{
+			get { return (int)screen.VisibleFrame.GetMinX(); }
+		}
+
+		public int AvailableTop
+		{
+			// Likewise reduces to the negated Y origin of the visible frame, which excludes menu
+			// bar and Dock.
+			get { return (int)(screen.VisibleFrame.Height - (screen.VisibleFrame.GetMinY() + screen.VisibleFrame.Height)); }
+		}
+	}
+}
