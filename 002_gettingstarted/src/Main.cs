@@ -141,11 +141,11 @@ namespace getting_started
 			QuitMenuItem = new MenuItem ("Quit", "q");
 			
 			appMenu.Submenu.Items = new NSMenuItem[] {
-				new ApplicationServicesMenuItem ("Services", "", MenuKeyModifierMask.CommandKey | MenuKeyModifierMask.AlternateKey),
+				new ApplicationServicesMenuItem ("Services", "", MenuKeyModifierMask.Command | MenuKeyModifierMask.Option),
 				MenuItem.SeparatorItem,
-                new ApplicationHideOthersMenuItem("Hide Others", "h", MenuKeyModifierMask.CommandKey | MenuKeyModifierMask.AlternateKey),
-				new ApplicationHideMenuItem ("Hide", "h", MenuKeyModifierMask.CommandKey),
-				new ApplicationShowAllMenuItem ("Show All", "", MenuKeyModifierMask.CommandKey | MenuKeyModifierMask.AlternateKey),
+                new ApplicationHideOthersMenuItem("Hide Others", "h", MenuKeyModifierMask.Command | MenuKeyModifierMask.Option),
+				new ApplicationHideMenuItem ("Hide", "h", MenuKeyModifierMask.Command),
+				new ApplicationShowAllMenuItem ("Show All", "", MenuKeyModifierMask.Command | MenuKeyModifierMask.Option),
 				MenuItem.SeparatorItem,
 				QuitMenuItem,
 			};
@@ -153,12 +153,12 @@ namespace getting_started
 			var editMenu = new NSMenuItem ();
 			editMenu.Submenu = new NSMenu ("Edit");
 			editMenu.Submenu.Items = new NSMenuItem[] {
-				new CutMenuItem ("Cut", "x", MenuKeyModifierMask.CommandKey),
-				new CopyMenuItem ("Copy", "c", MenuKeyModifierMask.CommandKey),
-				new PasteMenuItem ("Paste", "v", MenuKeyModifierMask.CommandKey),
-				new DeleteMenuItem ("Delete", "\b", MenuKeyModifierMask.CommandKey),
+				new CutMenuItem ("Cut", "x", MenuKeyModifierMask.Command),
+				new CopyMenuItem ("Copy", "c", MenuKeyModifierMask.Command),
+				new PasteMenuItem ("Paste", "v", MenuKeyModifierMask.Command),
+				new DeleteMenuItem ("Delete", "\b", MenuKeyModifierMask.Command),
 				MenuItem.SeparatorItem,
-				new SelectAllMenuItem ("Select all", "a", MenuKeyModifierMask.CommandKey),
+				new SelectAllMenuItem ("Select all", "a", MenuKeyModifierMask.Command),
 			};
             // The first top-level item becomes the application menu, so appMenu must stay ahead of
             // editMenu.

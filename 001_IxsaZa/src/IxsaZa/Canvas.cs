@@ -85,7 +85,7 @@ namespace IxsaZa
 			/// <summary>
 			/// These AppKit C functions draw the focus ring after painting.
 			/// </summary>
-			[System.Runtime.InteropServices.DllImport("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSSetFocusRingStyle")]
+			[DllImport("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSSetFocusRingStyle")]
 			static extern void SetFocusRingStyle(NSFocusRingPlacement placement);
 
 			[DllImport("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFill")]
@@ -234,7 +234,7 @@ namespace IxsaZa
 				if (owner.TryGetTarget(out var c))
 				{
 					// A key a handler marks as handled stops here. Otherwise base passes it on.
-					if (c.OnKeyUp(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, theEvent.ModifierFlags))
+					if (c.OnKeyUp(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, (KeyModifierFlags)theEvent.ModifierFlags))
 					{
 						return;
 					}
@@ -247,7 +247,7 @@ namespace IxsaZa
 			{
 				if (owner.TryGetTarget(out var c))
 				{
-					if (c.OnKeyDown(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, theEvent.ModifierFlags))
+					if (c.OnKeyDown(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, (KeyModifierFlags)theEvent.ModifierFlags))
 					{
 						return;
 					}

@@ -3,6 +3,7 @@ using AppKit;
 using Valsatia.Arguments;
 using Foundation;
 using ObjCRuntime;
+using Drawing = Valsatia.Drawing;
 
 namespace IxsaZa
 {
@@ -33,7 +34,7 @@ namespace IxsaZa
 			private NSEvent KeyFilter(NSEvent theEvent)
 			{
 				TextField textField;
-				if (owner.TryGetTarget(out textField) && textField.OnKeyDown(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, theEvent.ModifierFlags))
+				if (owner.TryGetTarget(out textField) && textField.OnKeyDown(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, (KeyModifierFlags)theEvent.ModifierFlags))
 				{
 					return null;
 				}
@@ -108,7 +109,7 @@ namespace IxsaZa
 			public override void KeyUp(NSEvent theEvent)
 			{
 				TextField textField;
-				if (owner.TryGetTarget(out textField) && textField.OnKeyUp(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, theEvent.ModifierFlags))
+				if (owner.TryGetTarget(out textField) && textField.OnKeyUp(theEvent.KeyCode, theEvent.Characters, theEvent.CharactersIgnoringModifiers, (KeyModifierFlags)theEvent.ModifierFlags))
 				{
 					return;
 				}

@@ -1,6 +1,5 @@
 using Foundation;
 using AppKit;
-using WebKit;
 
 namespace IxsaZa
 {

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Valsatia.Drawing;
+using Valsatia.Menus;
 
 namespace Valsatia.Arguments
 {
@@ -131,6 +132,96 @@ namespace Valsatia.Arguments
 		{
 			get { return rowIndex; }
 		}
+	}
+
+	public class KeyEventArgs : EventArgs
+	{
+		readonly ushort keyCode;
+		readonly string characters;
+		readonly string charactersIgnoringModifiers;
+		readonly KeyModifierFlags modifierFlags;
+
+		public KeyEventArgs (ushort keyCode, string characters, string charactersIgnoringModifiers, KeyModifierFlags modifierFlags)
+		{
+			this.keyCode = keyCode;
+			this.characters = characters;
+			this.charactersIgnoringModifiers = charactersIgnoringModifiers;
+			this.modifierFlags = modifierFlags;
+		}
+
+		public ushort KeyCode
+		{
+			get { return keyCode; }
+		}
+
+		public string Characters
+		{
+			get { return characters; }
+		}
+
+		public string CharactersIgnoringModifiers
+		{
+			get { return charactersIgnoringModifiers; }
+		}
+
+		public KeyModifierFlags ModifierFlags
+		{
+			get { return modifierFlags; }
+		}
+
+		/// <summary>
+		/// A handler sets it to stop the key from going on to the control.
+		/// </summary>
+		public bool Handled { get; set; }
+	}
+
+	/// <summary>
+	/// Tells whether the user's action or the program's code brought about the change.
+	/// </summary>
+	public class ActionEventArgs : EventArgs
+	{
+		readonly bool invokedByUser;
+
+		public ActionEventArgs (bool invokedByUser)
+		{
+			this.invokedByUser = invokedByUser;
+		}
+
+		public bool InvokedByUser
+		{
+			get { return invokedByUser; }
+		}
+	}
+
+	public class MenuEventArgs : EventArgs
+	{
+	}
+
+	public class SpecialMenuEventArgs : EventArgs
+	{
+		readonly SpecialMenuItem.SpecialCommand command;
+
+		public SpecialMenuEventArgs (SpecialMenuItem.SpecialCommand command)
+		{
+			this.command = command;
+		}
+
+		public SpecialMenuItem.SpecialCommand Command
+		{
+			get { return command; }
+		}
+	}
+
+	/// <summary>
+	/// A handler sets Enabled to let the command reach the control.
+	/// </summary>
+	public class SpecialMenuEventEnablerArgs : SpecialMenuEventArgs
+	{
+		public SpecialMenuEventEnablerArgs (SpecialMenuItem.SpecialCommand command) : base (command)
+		{
+		}
+
+		public bool Enabled { get; set; }
 	}
 
 	public enum MouseButton
