@@ -36,18 +36,37 @@ namespace IxsaZa.Tests
 		/// </summary>
 		public static string Run(string input, params Control[] controls)
 		{
+			return Run(input, null, controls);
+		}
+
+		/// <summary>
+		/// Likewise, calling opened once the window shows, before the input.
+		/// </summary>
+		public static string Run(string input, Action opened, params Control[] controls)
+		{
 			TestApp.Window = new TestWindow(controls);
+			TestApp.Then = opened;
 			return Run(typeof(TestApp), input);
 		}
 	}
 
+	/// <summary>
+	/// Has the getting-started program's menus, and shows Window once launched.
+	/// </summary>
 	class TestApp : Application
 	{
 		public static Window Window;
+		public static Action Then;
+
+		protected override void Opening()
+		{
+			AppKit.NSApplication.SharedApplication.MainMenu = new getting_started.AppMenu("Test");
+		}
 
 		protected override void Opened()
 		{
 			Window.Show();
+			Then?.Invoke();
 		}
 	}
 

@@ -58,9 +58,9 @@ namespace IxsaZa
 
 		public int Top
 		{
-			// Algebraically equals -MinY of the frame, the Y origin negated; for a frame at Y = 0
-			// this is 0.
-			get { return (int)(screen.Frame.Height - (screen.Frame.GetMinY() + screen.Frame.Height)); }
+			// Flips against the primary screen's height, the origin of AppKit's coordinates: a
+			// screen whose top edge is level with the primary's gives 0.
+			get { return (int)(NSScreen.Screens[0].Frame.Height - (screen.Frame.GetMinY() + screen.Frame.Height)); }
 		}
 
 		public int AvailableWidth
@@ -80,9 +80,9 @@ namespace IxsaZa
 
 		public int AvailableTop
 		{
-			// Likewise reduces to the negated Y origin of the visible frame, which excludes menu
-			// bar and Dock.
-			get { return (int)(screen.VisibleFrame.Height - (screen.VisibleFrame.GetMinY() + screen.VisibleFrame.Height)); }
+			// Likewise for the visible frame, which excludes menu bar and Dock: the primary's gives
+			// the menu bar's height.
+			get { return (int)(NSScreen.Screens[0].Frame.Height - (screen.VisibleFrame.GetMinY() + screen.VisibleFrame.Height)); }
 		}
 	}
 }

@@ -120,14 +120,15 @@ namespace IxsaZa
 
 		private void SetValue(int newValue, bool setByUserInterface)
 		{
-			// Equality is checked before clamping, so an out-of-range request that clamps to the
-			// current value still raises ValueChanged.
+			// The request is clamped before the equality check, so one that clamps to the current
+			// value raises nothing.
+			newValue = newValue < minimum ? minimum : newValue > maximum ? maximum : newValue;
 			if (value == newValue)
 			{
 				return;
 			}
 
-			value = newValue < minimum ? minimum : newValue > maximum ? maximum : newValue;
+			value = newValue;
 			// Skips the fraction update when the range is empty to avoid dividing by zero.
 			if (maximum != minimum)
 			{

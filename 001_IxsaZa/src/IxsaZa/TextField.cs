@@ -166,13 +166,13 @@ namespace IxsaZa
 		internal override void Deactivate()
 		{
 			base.Deactivate();
-			((NSTextFieldEx)Handle).Deactivate();
+			(Handle as NSTextFieldEx)?.Deactivate();
 		}
 
 		internal override void Activate()
 		{
 			base.Activate();
-			((NSTextFieldEx)Handle).Activate();
+			(Handle as NSTextFieldEx)?.Activate();
 		}
 
 		public int SelectionStart
