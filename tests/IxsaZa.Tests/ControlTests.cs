@@ -164,5 +164,173 @@ namespace IxsaZa.Tests
 			Assert.Contains("NSTextField (10,90,100,23) \"Name\"\n", output);
 			Assert.Equal(new[] { "field got", "field lost", "secure got", "secure changed", "secure lost", "field got" }, log);
 		}
+	
+		[Fact]
+		public void PopupButtonReportsAUsersPickOnce()
+		{
+			var popup = new PopupButton(10, 10, 120, 25);
+			popup.AddItems(new[] { "A", "B", "C" });
+			var changes = new List<(bool, int, string)>();
+			popup.SelectionChanged += (s, e) => changes.Add((e.InvokedByUser, popup.SelectedIndex, popup.SelectedTitle));
+
+			Host.Run("click 20 20\nmenu B\nclick 20 20\nmenu B\n", () => popup.SelectedIndex = 2, popup);
+
+			Assert.Equal(new[] { (false, 2, "C"), (true, 1, "B") }, changes);
+		}
+
+		[Fact]
+		public void PopupButtonItemsReplaceAndRemove()
+		{
+			var popup = new PopupButton(10, 10, 120, 25);
+			var raised = 0;
+			popup.SelectionChanged += (s, e) => raised++;
+
+			Host.Run("", () =>
+			{
+				popup.Items = new[] { "A", "B" };
+				Assert.Equal(0, raised);
+				popup.Items = new[] { "X", "Y", "Z" };
+				Assert.Equal(1, raised);
+				popup.RemoveItem(0);
+				Assert.Equal(new[] { "Y", "Z" }, popup.Items);
+				popup.RemoveAllItems();
+				popup.Items = new[] { "Q" };
+				Assert.Equal((1, 1), (raised, popup.Count));
+			}, popup);
+		}
+
+		[Fact]
+		public void ScrollbarStepsByLinesAndPagesWithinItsRange()
+		{
+			var bar = new Scrollbar(10, 10, 15, 200);
+			var values = new List<int>();
+			bar.ValueChanged += (s, e) => values.Add(e.InvokedByUser ? bar.Value : -1);
+
+			Host.Run("click 15 205\nclick 15 110\nclick 15 30\nclick 15 15\nclick 15 15\n", bar);
+
+			Assert.Equal(new[] { 1, 11, 1, 0 }, values);
+		}
+
+		[Fact]
+		public void ScrollbarKnobDragFollowsLiveScrollingAndOptionClickJumps()
+		{
+			var live = new Scrollbar(10, 10, 15, 200);
+			var still = new Scrollbar(40, 10, 15, 200) { LiveScrolling = false };
+			var values = new List<int>();
+			still.ValueChanged += (s, e) => values.Add(still.Value);
+
+			Host.Run("drag 15 30 15 108\ndrag 45 30 45 108\nclick 45 111 alt\n", live, still);
+
+			Assert.Equal(50, live.Value);
+			Assert.Equal(new[] { 50 }, values);
+		}
+
+		[Fact]
+		public void ScrollbarSettingsClampAndDisable()
+		{
+			var disabled = new Scrollbar(10, 10, 15, 200) { Enabled = false };
+			var empty = new Scrollbar(40, 10, 15, 200) { Maximum = 0 };
+			var bar = new Scrollbar(70, 10, 15, 200) { PageStep = 0 };
+			var log = new List<(int, bool)>();
+			disabled.ValueChanged += (s, e) => log.Add((-1, e.InvokedByUser));
+			empty.ValueChanged += (s, e) => log.Add((-2, e.InvokedByUser));
+			bar.ValueChanged += (s, e) => log.Add((bar.Value, e.InvokedByUser));
+
+			Host.Run("click 15 205\nclick 45 205\n", () =>
+			{
+				bar.Value = 70;
+				bar.Maximum = 60;
+				bar.Value = -5;
+				bar.Minimum = 5;
+			}, disabled, empty, bar);
+
+			Assert.Equal(new[] { (70, false), (60, false), (0, false), (5, false) }, log);
+			Assert.Equal(1, bar.PageStep);
+		}
+
+		[Fact]
+		public void ProgressBarStartsAndStopsIndeterminately()
+		{
+			var started = new ProgressBar(10, 10, 100, 20) { Intermediate = false };
+			var stopped = new ProgressBar(10, 40, 100, 20);
+			var determinate = new ProgressBar(10, 70, 100, 20) { Intermediate = false, MaxValue = 50, Value = 40 };
+
+			var output = Host.Run("show\n", () =>
+			{
+				started.StartIntermediate();
+				stopped.StartIntermediate();
+				stopped.StopIntermediate();
+				determinate.StopIntermediate();
+			}, started, stopped, determinate);
+
+			Assert.True(started.Intermediate);
+			Assert.Contains("(10,10,100,20) animating\n", output);
+			Assert.Contains("(10,40,100,20) stopped\n", output);
+			Assert.Contains("(10,70,100,20) 40\n", output);
+		}
+
+		[Fact]
+		public void LevelIndicatorTickmarksAndColours()
+		{
+			var indicator = new LevelIndicator(10, 10, 100, 20) { MinValue = 10, MaxValue = 20, TickmarkCount = 5 };
+			var red = new CGColor(1, 0, 0, 1);
+			indicator.WarningFillColor = new Color(red);
+
+			Assert.Equal(12.5, indicator.TickmarkValueAt(1));
+			Assert.Same(red, indicator.WarningFillColor.AsNSColor.CGColor);
+		}
+
+		[Fact]
+		public void ScreensAreMeasuredFromThePrimarysTopLeft()
+		{
+			var left = 0;
+			Host.Run("", () =>
+			{
+				new TestWindow(new Control[0]) { Left = 1500 }.Show();
+				left = Screen.MainScreen.Left;
+			});
+
+			Assert.Equal(2, Screen.Count);
+			Assert.Throws<ArgumentException>(() => Screen.GetScreen(-1));
+			Assert.Throws<ArgumentException>(() => Screen.GetScreen(2));
+			var primary = Screen.GetScreen(0);
+			var second = Screen.GetScreen(1);
+			Assert.Equal((1440, 900, 0, 0, 2.0), (primary.Width, primary.Height, primary.Left, primary.Top, primary.ScaleFactor));
+			Assert.Equal((0, 25, 1440, 805), (primary.AvailableLeft, primary.AvailableTop, primary.AvailableWidth, primary.AvailableHeight));
+			Assert.Equal((1440, -180, -155), (second.Left, second.Top, second.AvailableTop));
+			Assert.Equal(1440, left);
+		}
+
+		[Fact]
+		public void EnvironmentVariableIsNullWhenAbsent()
+		{
+			Environment.SetEnvironmentVariable("IXSAZA_TEST", "set");
+
+			Assert.Equal("set", System.EnvironmentVariable("IXSAZA_TEST"));
+			Assert.Null(System.EnvironmentVariable("IXSAZA_ABSENT"));
+		}
+
+		[Fact]
+		public void TimerFiresOnTheRunLoopUntilStopped()
+		{
+			var timer = new Timer { Interval = 0.01 };
+			var fired = 0;
+			timer.Action += (s, e) => fired++;
+
+			timer.Start();
+			Assert.Throws<ApplicationException>(() => timer.Start());
+			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.1));
+			timer.Stop();
+			var count = fired;
+			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.05));
+
+			Assert.InRange(count, 2, 10);
+			Assert.Equal(count, fired);
+			timer.Repeats = false;
+			timer.Start();
+			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.1));
+			Assert.Equal(count + 1, fired);
+			Assert.False(timer.IsRunning);
+		}
 	}
 }

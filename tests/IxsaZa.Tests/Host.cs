@@ -71,12 +71,13 @@ namespace IxsaZa.Tests
 	}
 
 	/// <summary>
-	/// A 600x400 window at (200, 100), placed by hand unless told to centre.
+	/// A 600x400 window at (Left, 100), placed by hand unless told to centre.
 	/// </summary>
 	class TestWindow : Window
 	{
 		readonly Control[] controls;
 		readonly WindowPlacement placement;
+		public nfloat Left = 200;
 
 		public TestWindow(Control[] controls, WindowPlacement placement = WindowPlacement.Manual)
 		{
@@ -86,7 +87,7 @@ namespace IxsaZa.Tests
 
 		protected override void SetupWindow(WindowCreationParameters prm)
 		{
-			prm.Left = 200;
+			prm.Left = this.Left;
 			prm.Top = 100;
 			prm.Width = 600;
 			prm.Height = 400;
