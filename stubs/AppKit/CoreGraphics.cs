@@ -72,13 +72,13 @@ namespace CoreGraphics
 		}
 	}
 
+	/// <summary>
+	/// Nothing draws, so nothing reads a colour's components: a colour is its identity.
+	/// </summary>
 	public class CGColor
 	{
 		public CGColor(nfloat red, nfloat green, nfloat blue, nfloat alpha)
 		{
-			this.Components = new[] { red, green, blue, alpha };
 		}
-
-		public nfloat[] Components { get; }
 	}
 }

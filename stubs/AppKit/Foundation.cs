@@ -38,10 +38,7 @@ namespace Foundation
 	{
 		public RegisterAttribute(string name)
 		{
-			this.Name = name;
 		}
-
-		public string Name { get; }
 	}
 
 	public class NSObject : IDisposable
@@ -104,11 +101,6 @@ namespace Foundation
 		{
 			return this.value.GetHashCode();
 		}
-
-		public override string ToString()
-		{
-			return this.value;
-		}
 	}
 
 	public class NSDictionary : NSObject
@@ -160,8 +152,8 @@ namespace Foundation
 			this.Length = length;
 		}
 
-		public nint Location { get; set; }
-		public nint Length { get; set; }
+		public nint Location { get; }
+		public nint Length { get; }
 	}
 
 	public class NSNumberFormatter : NSObject

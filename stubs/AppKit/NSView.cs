@@ -99,7 +99,6 @@ namespace AppKit
 		public virtual bool IsFlipped => false;
 
 		public NSView Superview { get; private set; }
-		public NSView[] Subviews => this.subviews.ToArray();
 		public NSWindow Window => this.window ?? this.Superview?.Window;
 		public override NSResponder NextResponder => (NSResponder)this.Superview ?? this.window;
 
