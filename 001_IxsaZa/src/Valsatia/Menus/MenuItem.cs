@@ -24,6 +24,17 @@ namespace Valsatia.Menus
 			this.KeyEquivalentModifierMask = (NSEventModifierMask)modifierMask;
 		}
 
+		/// <summary>
+		/// For items that send a selector of AppKit's to the target instead, or to the first
+		/// responder that takes it when the target is null.
+		/// </summary>
+		protected MenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask, NSObject target, string selector)
+			: this(title, keyEquivalent, modifierMask)
+		{
+			this.Target = target;
+			this.Action = selector == null ? null : new Selector(selector);
+		}
+
 		[Export("menuItemSelected:")]
 		private void menuItemSelected(NSObject sender)
 		{
@@ -49,10 +60,8 @@ namespace Valsatia.Menus
 		private static readonly string[] selectors = { "cut:", "copy:", "paste:", "delete:", "selectAll:" };
 
 		protected SpecialMenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask, SpecialCommand command)
-			: base(title, keyEquivalent, modifierMask)
+			: base(title, keyEquivalent, modifierMask, null, selectors[(int)command])
 		{
-			this.Target = null;
-			this.Action = new Selector(selectors[(int)command]);
 		}
 
 		public static bool IsSpecialSelector(string name)
@@ -112,30 +121,24 @@ namespace Valsatia.Menus
 	public class ApplicationHideMenuItem : MenuItem
 	{
 		public ApplicationHideMenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask)
-			: base(title, keyEquivalent, modifierMask)
+			: base(title, keyEquivalent, modifierMask, NSApplication.SharedApplication, "hide:")
 		{
-			this.Target = NSApplication.SharedApplication;
-			this.Action = new Selector("hide:");
 		}
 	}
 
 	public class ApplicationHideOthersMenuItem : MenuItem
 	{
 		public ApplicationHideOthersMenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask)
-			: base(title, keyEquivalent, modifierMask)
+			: base(title, keyEquivalent, modifierMask, NSApplication.SharedApplication, "hideOtherApplications:")
 		{
-			this.Target = NSApplication.SharedApplication;
-			this.Action = new Selector("hideOtherApplications:");
 		}
 	}
 
 	public class ApplicationShowAllMenuItem : MenuItem
 	{
 		public ApplicationShowAllMenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask)
-			: base(title, keyEquivalent, modifierMask)
+			: base(title, keyEquivalent, modifierMask, NSApplication.SharedApplication, "unhideAllApplications:")
 		{
-			this.Target = NSApplication.SharedApplication;
-			this.Action = new Selector("unhideAllApplications:");
 		}
 	}
 
@@ -145,10 +148,8 @@ namespace Valsatia.Menus
 	public class ApplicationServicesMenuItem : MenuItem
 	{
 		public ApplicationServicesMenuItem(string title, string keyEquivalent, MenuKeyModifierMask modifierMask)
-			: base(title, keyEquivalent, modifierMask)
+			: base(title, keyEquivalent, modifierMask, null, null)
 		{
-			this.Target = null;
-			this.Action = null;
 			this.Submenu = new NSMenu(title);
 			NSApplication.SharedApplication.ServicesMenu = this.Submenu;
 		}
