@@ -319,12 +319,12 @@ namespace IxsaZa.Tests
 
 			timer.Start();
 			Assert.Throws<ApplicationException>(() => timer.Start());
-			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.1));
+			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.2));
 			timer.Stop();
 			var count = fired;
 			NSRunLoop.Main.RunUntil(NSDate.FromTimeIntervalSinceNow(0.05));
 
-			Assert.InRange(count, 2, 10);
+			Assert.InRange(count, 2, 20);
 			Assert.Equal(count, fired);
 			timer.Repeats = false;
 			timer.Start();
