@@ -69,7 +69,7 @@ namespace Foundation
 		internal bool Perform(Selector sel, NSObject sender)
 		{
 			var method = this.ExportedMethod(sel.Name);
-			method?.Invoke(this, method.GetParameters().Length == 1 ? new object[] { sender } : null);
+			method?.Invoke(this, new object[] { sender });
 			return method != null;
 		}
 

@@ -236,10 +236,6 @@ namespace AppKit
 			{
 				chain.Add(responder);
 			}
-			if (this.KeyWindow != null && !chain.Contains(this.KeyWindow))
-			{
-				chain.Add(this.KeyWindow);
-			}
 			chain.Add(this);
 			chain.Add(this.Delegate);
 			var target = theTarget ?? chain.FirstOrDefault(o => o != null && o.RespondsToSelector(theAction));
@@ -369,7 +365,7 @@ namespace AppKit
 					this.KeyWindow?.ContentView.Print("  ", this.KeyWindow.FirstResponder);
 					break;
 				case "close":
-					this.KeyWindow?.PerformClose(this);
+					this.KeyWindow?.Close();
 					break;
 			}
 		}

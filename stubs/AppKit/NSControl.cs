@@ -63,7 +63,12 @@ namespace AppKit
 			}
 		}
 
-		// A control tracks the mouse itself: drags and the release do not reach its superviews.
+		// A control tracks the mouse itself: the press, drags and the release do not reach its
+		// superviews.
+		public override void MouseDown(NSEvent theEvent)
+		{
+		}
+
 		public override void MouseDragged(NSEvent theEvent)
 		{
 		}
@@ -225,10 +230,6 @@ namespace AppKit
 				this.Window.MakeFirstResponder(this);
 			}
 			this.Select(0, this.StringValue.Length);
-		}
-
-		public override void MouseDown(NSEvent theEvent)
-		{
 		}
 
 		/// <summary>
@@ -581,10 +582,7 @@ namespace AppKit
 
 		public NSMenu(string title)
 		{
-			this.Title = title;
 		}
-
-		public string Title { get; }
 		public NSMenuItem[] Items { get; set; } = new NSMenuItem[0];
 		internal NSPopUpButton PopUp { get; set; }
 

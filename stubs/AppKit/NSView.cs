@@ -297,11 +297,6 @@ namespace AppKit
 			}
 		}
 
-		public void PerformClose(NSObject sender)
-		{
-			this.Close();
-		}
-
 		public void Close()
 		{
 			var app = NSApplication.SharedApplication;
