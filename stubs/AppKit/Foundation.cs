@@ -2,6 +2,7 @@
 // dispatch by [Export], strings, the environment, formatters, timers and the run loop.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -156,7 +157,7 @@ namespace Foundation
 		public nint Length { get; }
 	}
 
-	public class NSNumberFormatter : NSObject
+	public class NSFormatter : NSObject
 	{
 		/// <summary>
 		/// Asked for every text an edit proposes; false with a newString shows that string
@@ -168,6 +169,50 @@ namespace Foundation
 			error = null;
 			return true;
 		}
+
+		/// <summary>
+		/// Reads the value a text stands for when editing ends; a subclass must supply it and
+		/// StringFor, as in AppKit.
+		/// </summary>
+		public virtual bool GetObjectValue(out NSObject obj, string str, out NSString error)
+		{
+			throw new NotSupportedException($"{this.GetType().Name} does not read values");
+		}
+
+		public virtual string StringFor(NSObject value)
+		{
+			throw new NotSupportedException($"{this.GetType().Name} does not write values");
+		}
+	}
+
+	/// <summary>
+	/// Reads and writes numbers in the invariant culture; an empty text stands for no value.
+	/// </summary>
+	public class NSNumberFormatter : NSFormatter
+	{
+		public override bool GetObjectValue(out NSObject obj, string str, out NSString error)
+		{
+			double number;
+			var valid = double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+			obj = valid ? new NSNumber(number) : null;
+			error = valid || str == "" ? null : new NSString("Invalid number");
+			return error == null;
+		}
+
+		public override string StringFor(NSObject value)
+		{
+			return (value as NSNumber)?.DoubleValue.ToString(CultureInfo.InvariantCulture) ?? "";
+		}
+	}
+
+	public class NSNumber : NSObject
+	{
+		public NSNumber(double value)
+		{
+			this.DoubleValue = value;
+		}
+
+		public double DoubleValue { get; }
 	}
 
 	public class NSDate : NSObject

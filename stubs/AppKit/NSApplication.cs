@@ -273,7 +273,7 @@ namespace AppKit
 					break;
 				case NSEventType.LeftMouseDown:
 					this.mouseView = hit;
-					if (hit != null && hit != window.FirstResponder && hit.AcceptsFirstResponder())
+					if (hit != null && hit != window.Focus && hit.AcceptsFirstResponder())
 					{
 						window.MakeFirstResponder(hit);
 					}
@@ -362,7 +362,7 @@ namespace AppKit
 						Console.WriteLine("application hidden");
 					}
 					Console.WriteLine(this.KeyWindow == null ? "no key window" : $"window \"{this.KeyWindow.Title}\" {this.KeyWindow.Frame}");
-					this.KeyWindow?.ContentView.Print("  ", this.KeyWindow.FirstResponder);
+					this.KeyWindow?.ContentView.Print("  ", this.KeyWindow.Focus);
 					break;
 				case "close":
 					this.KeyWindow?.Close();

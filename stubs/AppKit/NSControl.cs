@@ -41,7 +41,8 @@ namespace AppKit
 		public double DoubleValue { get; set; }
 		public NSObject Target { get; set; }
 		public Selector Action { get; set; }
-		public NSNumberFormatter Formatter { get; set; }
+		public NSFormatter Formatter { get; set; }
+		public bool Continuous { get; set; }
 		public NSTextAlignment Alignment { get; set; }
 
 		public bool SendAction(Selector theAction, NSObject theTarget)
@@ -196,7 +197,8 @@ namespace AppKit
 		public override bool AcceptsFirstResponder() => this.Enabled && (this.Editable || this.Selectable);
 
 		/// <summary>
-		/// Starts editing with the caret at the end of the text.
+		/// Starts editing with the caret at the end of the text; the window then hands first
+		/// responder on to a field editor.
 		/// </summary>
 		public override bool BecomeFirstResponder()
 		{
@@ -209,13 +211,24 @@ namespace AppKit
 			return true;
 		}
 
-		public override bool ResignFirstResponder()
+		/// <summary>
+		/// Called as the field editor resigns: a text that the formatter can't read keeps the
+		/// editing on; else the field shows the formatter's text for its value.
+		/// </summary>
+		internal bool EndEditing()
 		{
-			if (this.editing)
+			NSObject value;
+			NSString error;
+			if (this.Formatter != null)
 			{
-				this.editing = false;
-				this.DidEndEditing(new NSNotification());
+				if (!this.Formatter.GetObjectValue(out value, this.StringValue, out error))
+				{
+					return false;
+				}
+				this.StringValue = this.Formatter.StringFor(value);
 			}
+			this.editing = false;
+			this.DidEndEditing(new NSNotification());
 			return true;
 		}
 
@@ -225,7 +238,7 @@ namespace AppKit
 
 		public void SelectText(NSObject sender)
 		{
-			if (this.Window != null && this.Window.FirstResponder != this)
+			if (this.Window != null && !this.editing)
 			{
 				this.Window.MakeFirstResponder(this);
 			}
@@ -324,6 +337,22 @@ namespace AppKit
 		}
 
 		internal override string Describe() => $" \"{this.StringValue}\"";
+	}
+
+	/// <summary>
+	/// The first responder while a text field is edited: keys and actions go on to the field,
+	/// and resigning ends its editing.
+	/// </summary>
+	internal class NSFieldEditor : NSResponder
+	{
+		internal NSFieldEditor(NSTextField field)
+		{
+			this.Field = field;
+		}
+
+		internal NSTextField Field { get; }
+		public override NSResponder NextResponder => this.Field;
+		public override bool ResignFirstResponder() => this.Field.EndEditing();
 	}
 
 	public class NSSecureTextField : NSTextField
@@ -436,6 +465,7 @@ namespace AppKit
 
 		public NSScroller(CGRect frameRect) : base(frameRect)
 		{
+			this.Continuous = true;
 		}
 
 		public static nfloat ScrollerWidth => 15;
@@ -489,11 +519,25 @@ namespace AppKit
 			this.PerformAction();
 		}
 
+		/// <summary>
+		/// A continuous scroller sends its action as the knob moves, another once it is let go.
+		/// </summary>
 		public override void MouseDragged(NSEvent theEvent)
 		{
 			if (this.Enabled && this.HitPart == NSScrollerPart.Knob)
 			{
 				this.DoubleValue = this.Fraction((nfloat)this.dragValue * (this.SlotLength - this.KnobLength) + this.Along(theEvent) - this.dragStart);
+				if (this.Continuous)
+				{
+					this.PerformAction();
+				}
+			}
+		}
+
+		public override void MouseUp(NSEvent theEvent)
+		{
+			if (this.Enabled && this.HitPart == NSScrollerPart.Knob && !this.Continuous)
+			{
 				this.PerformAction();
 			}
 		}
@@ -511,8 +555,8 @@ namespace AppKit
 	{
 		Below,
 		Above,
-		Leading,
-		Trailing
+		Leading = Above,
+		Trailing = Below
 	}
 
 	public class NSLevelIndicator : NSControl

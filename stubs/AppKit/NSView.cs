@@ -277,8 +277,20 @@ namespace AppKit
 				return false;
 			}
 			this.FirstResponder = responder != null && responder.BecomeFirstResponder() ? responder : this;
+			// As in AppKit, a text field is edited through a field editor, to which it resigns
+			// at once.
+			if (this.FirstResponder is NSTextField field && field.ResignFirstResponder())
+			{
+				this.FirstResponder = new NSFieldEditor(field);
+				return true;
+			}
 			return this.FirstResponder == responder;
 		}
+
+		/// <summary>
+		/// The first responder, or the text field that its field editor edits.
+		/// </summary>
+		internal NSResponder Focus => (this.FirstResponder as NSFieldEditor)?.Field ?? this.FirstResponder;
 
 		public void MakeKeyAndOrderFront(NSObject sender)
 		{

@@ -182,10 +182,17 @@ namespace IxsaZa.Tests
 		public void PopupButtonItemsReplaceAndRemove()
 		{
 			var popup = new PopupButton(10, 10, 120, 25);
+			var shifted = new PopupButton(10, 50, 120, 25);
+			var emptied = new PopupButton(10, 90, 120, 25);
 			var raised = 0;
+			var picks = new List<string>();
 			popup.SelectionChanged += (s, e) => raised++;
+			foreach (var button in new[] { popup, shifted, emptied })
+			{
+				button.SelectionChanged += (s, e) => { if (e.InvokedByUser) picks.Add(button.SelectedTitle); };
+			}
 
-			Host.Run("", () =>
+			Host.Run("click 20 20\nmenu Z\nclick 20 60\nmenu D\nclick 20 100\nmenu C\n", () =>
 			{
 				popup.Items = new[] { "A", "B" };
 				Assert.Equal(0, raised);
@@ -196,7 +203,19 @@ namespace IxsaZa.Tests
 				popup.RemoveAllItems();
 				popup.Items = new[] { "Q" };
 				Assert.Equal((1, 1), (raised, popup.Count));
-			}, popup);
+				popup.AddItems(new[] { "Y", "Z" });
+				popup.SelectedIndex = 2;
+				popup.Items = new[] { "X", "Y", "Z" };
+				shifted.AddItems(new[] { "A", "B", "C", "D" });
+				shifted.SelectedIndex = 2;
+				shifted.RemoveItem(0);
+				emptied.AddItems(new[] { "A", "B", "C" });
+				emptied.SelectedIndex = 2;
+				emptied.RemoveAllItems();
+				emptied.AddItems(new[] { "A", "B", "C" });
+			}, popup, shifted, emptied);
+
+			Assert.Equal(new[] { "Z", "D", "C" }, picks);
 		}
 
 		[Fact]
@@ -219,10 +238,10 @@ namespace IxsaZa.Tests
 			var values = new List<int>();
 			still.ValueChanged += (s, e) => values.Add(still.Value);
 
-			Host.Run("drag 15 30 15 108\ndrag 45 30 45 108\nclick 45 111 alt\n", live, still);
+			Host.Run("drag 15 30 15 108\ndrag 45 30 45 108\nclick 45 60 alt\n", live, still);
 
 			Assert.Equal(50, live.Value);
-			Assert.Equal(new[] { 50 }, values);
+			Assert.Equal(new[] { 50, 17 }, values);
 		}
 
 		[Fact]
@@ -246,6 +265,12 @@ namespace IxsaZa.Tests
 
 			Assert.Equal(new[] { (70, false), (60, false), (0, false), (5, false) }, log);
 			Assert.Equal(1, bar.PageStep);
+			var scroller = (AppKit.NSScroller)bar.Handle;
+			Assert.Equal((0.0, (nfloat)(1f / 56)), (scroller.DoubleValue, scroller.KnobProportion));
+			bar.Maximum = 100;
+			bar.Value = 60;
+			bar.Maximum = 30;
+			Assert.Equal(1.0, scroller.DoubleValue);
 		}
 
 		[Fact]
@@ -277,6 +302,8 @@ namespace IxsaZa.Tests
 			indicator.WarningFillColor = new Color(red);
 
 			Assert.Equal(12.5, indicator.TickmarkValueAt(1));
+			indicator.TickmarkPosition = LevelIndicator.TickmarkPositioning.Leading;
+			Assert.Equal(AppKit.NSTickMarkPosition.Leading, ((AppKit.NSLevelIndicator)indicator.Handle).TickMarkPosition);
 			Assert.Same(red, indicator.WarningFillColor.AsNSColor.CGColor);
 		}
 

@@ -24,17 +24,17 @@ namespace IxsaZa
 		}
 
 		/// <summary>
-		/// Left and Right share values with Leading and Trailing, so reading TickmarkPosition back
-		/// yields whichever name the enum formatter picks for 2 or 3.
+		/// Leading and Left share Above's value, Trailing and Right Below's, as in AppKit, so reading
+		/// TickmarkPosition back yields whichever name the enum formatter picks for 1 or 0.
 		/// </summary>
 		public enum TickmarkPositioning: ulong
 		{
 			Above = 1,
 			Below = 0,
-			Leading = 2,
-			Trailing = 3,
-			Left = 2,
-			Right = 3,
+			Leading = 1,
+			Trailing = 0,
+			Left = 1,
+			Right = 0,
 		}
 
 		public LevelIndicator(float x, float y, float width, float height)
@@ -62,8 +62,7 @@ namespace IxsaZa
 		public TickmarkPositioning TickmarkPosition
 		{
 			get { return (TickmarkPositioning)((NSLevelIndicator)Handle).TickMarkPosition; }
-			// Casts by number, so Above = 1 and Below = 0 must stay aligned with
-			// NSTickMarkPosition.
+			// Casts by number, so the values must stay aligned with NSTickMarkPosition.
 			set { ((NSLevelIndicator)Handle).TickMarkPosition = (NSTickMarkPosition)value; }
 		}
 

@@ -25,8 +25,8 @@ namespace IxsaZa
 		sealed class NSPopUpButtonEx : NSPopUpButton
 		{
 			/// <summary>
-			/// This is the index last reported. It lets the action ignore a re-pick of the item
-			/// already selected.
+			/// This is the index last reported, or where changing the items left the selection. It
+			/// lets the action ignore a re-pick of the item already selected.
 			/// </summary>
 			public nint lastSelectedIndex;
 			readonly WeakReference<PopupButton> owner;
@@ -125,11 +125,13 @@ namespace IxsaZa
 		public void RemoveItem(int index)
 		{
 			((NSPopUpButtonEx)this.Handle).RemoveItem(index);
+			((NSPopUpButtonEx)this.Handle).lastSelectedIndex = ((NSPopUpButtonEx)this.Handle).IndexOfSelectedItem;
 		}
 
 		public void RemoveAllItems()
 		{
 			((NSPopUpButtonEx)this.Handle).RemoveAllItems();
+			((NSPopUpButtonEx)this.Handle).lastSelectedIndex = -1;
 		}
 
 		public string ToolTip
@@ -152,6 +154,7 @@ namespace IxsaZa
 				if (((NSPopUpButtonEx)this.Handle).ItemCount > 0)
 					((NSPopUpButtonEx)this.Handle).RemoveAllItems();
 				((NSPopUpButtonEx)this.Handle).AddItems(value);
+				((NSPopUpButtonEx)this.Handle).lastSelectedIndex = ((NSPopUpButtonEx)this.Handle).IndexOfSelectedItem;
 				if (hasSelection)
 					this.OnSelectionChanged(false);
 			}

@@ -66,13 +66,10 @@ namespace IxsaZa
 					case NSScrollerPart.IncrementPage:
 						scrollbar.SetValue(scrollbar.value + scrollbar.pageStep, true);
 						break;
-					// With LiveScrolling off, knob drags are ignored and value is not updated
-					// during the drag.
+					// With LiveScrolling off the scroller is not continuous, so value is updated
+					// once the knob is let go, not during the drag.
 					case NSScrollerPart.Knob:
-						if (this.liveScrolling)
-						{
-							scrollbar.SetValueByKnob(DoubleValue);
-						}
+						scrollbar.SetValueByKnob(DoubleValue);
 						break;
 					case NSScrollerPart.KnobSlot:
 						scrollbar.SetValueByKnob(DoubleValue);
@@ -141,7 +138,7 @@ namespace IxsaZa
 		public bool LiveScrolling
 		{
 			get { return ((NSScrollerEx)Handle).liveScrolling; }
-			set { ((NSScrollerEx)Handle).liveScrolling = value; }
+			set { ((NSScrollerEx)Handle).liveScrolling = ((NSScrollerEx)Handle).Continuous = value; }
 		}
 
 		public int Value
@@ -155,12 +152,17 @@ namespace IxsaZa
 			get { return minimum; }
 			set { 
 				// Clamps the current value before the bound changes; SetValue still compares
-				// against the old minimum.
+				// against the old minimum, so the knob is placed and sized again after.
 				if (Value < value)
 				{
 					Value = value;
 				}
 				minimum = value;
+				if (maximum != minimum)
+				{
+					((NSScroller)Handle).DoubleValue = (double)((this.value - minimum) * 1f / (maximum - minimum));
+				}
+				((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
 				((NSScroller)Handle).Enabled = enabled && maximum > minimum;
 				((NSScroller)Handle).SetNeedsDisplay();
 			}
@@ -177,6 +179,11 @@ namespace IxsaZa
 					Value = value;
 				}
 				maximum = value;
+				if (maximum != minimum)
+				{
+					((NSScroller)Handle).DoubleValue = (double)((this.value - minimum) * 1f / (maximum - minimum));
+				}
+				((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
 				((NSScroller)Handle).Enabled = enabled && maximum > minimum;
 				((NSScroller)Handle).SetNeedsDisplay();
 			}
@@ -216,8 +223,7 @@ namespace IxsaZa
 				}
 				if (value != pageStep)
 				{
-					// KnobProportion is recomputed only here, so later Minimum or Maximum changes
-					// leave the knob size as it was.
+					// Minimum and Maximum recompute KnobProportion likewise.
 					pageStep = value;
 					((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
 				}

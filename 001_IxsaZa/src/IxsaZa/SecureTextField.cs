@@ -1,5 +1,6 @@
 using System;
 using AppKit;
+using Foundation;
 
 namespace IxsaZa
 {
@@ -29,17 +30,17 @@ namespace IxsaZa
 			}
 
 			/// <summary>
-			/// Focus loss is reported on resigning first responder here, unlike the plain field
-			/// which reports it when editing ends.
+			/// Focus loss is reported when editing ends, as in the plain field: the field resigns
+			/// first responder to its field editor as soon as it takes focus.
 			/// </summary>
-			public override bool ResignFirstResponder()
+			public override void DidEndEditing(NSNotification notification)
 			{
+				base.DidEndEditing(notification);
 				SecureTextField textField;
 				if (owner.TryGetTarget(out textField))
 				{
 					textField.OnLostFocus();
 				}
-				return base.ResignFirstResponder();
 			}
 		}
 

@@ -128,10 +128,9 @@ namespace IxsaZa
 		}
 
 		/// <summary>
-		/// Caps length by truncating proposed text; the subclass of NSNumberFormatter only serves
-		/// as a hook for partial-string validation.
+		/// Caps length by truncating proposed text; any text is the field's value as it stands.
 		/// </summary>
-		class LengthFormatter : NSNumberFormatter
+		class LengthFormatter : NSFormatter
 		{
 			private readonly int maxLength;
 			public LengthFormatter(int maxLength)
@@ -151,6 +150,18 @@ namespace IxsaZa
 				// maxLength characters; pasting 12 chars with a limit of 8 keeps 8.
 				newString = partialString.Substring(0, maxLength);
 				return false;
+			}
+
+			public override bool GetObjectValue(out NSObject obj, string str, out NSString error)
+			{
+				obj = new NSString(str);
+				error = null;
+				return true;
+			}
+
+			public override string StringFor(NSObject value)
+			{
+				return (string)(value as NSString);
 			}
 		}
 

@@ -66,6 +66,7 @@ namespace Valsatia.Threading
 		public void Dispose()
 		{
 			Action = null;
+			timer?.Invalidate();
 			timer?.Dispose();
 		}
 	}
