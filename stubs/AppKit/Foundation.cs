@@ -2,7 +2,6 @@
 // dispatch by [Export], strings, the environment, formatters, timers and the run loop.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -183,36 +182,6 @@ namespace Foundation
 		{
 			throw new NotSupportedException($"{this.GetType().Name} does not write values");
 		}
-	}
-
-	/// <summary>
-	/// Reads and writes numbers in the invariant culture; an empty text stands for no value.
-	/// </summary>
-	public class NSNumberFormatter : NSFormatter
-	{
-		public override bool GetObjectValue(out NSObject obj, string str, out NSString error)
-		{
-			double number;
-			var valid = double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out number);
-			obj = valid ? new NSNumber(number) : null;
-			error = valid || str == "" ? null : new NSString("Invalid number");
-			return error == null;
-		}
-
-		public override string StringFor(NSObject value)
-		{
-			return (value as NSNumber)?.DoubleValue.ToString(CultureInfo.InvariantCulture) ?? "";
-		}
-	}
-
-	public class NSNumber : NSObject
-	{
-		public NSNumber(double value)
-		{
-			this.DoubleValue = value;
-		}
-
-		public double DoubleValue { get; }
 	}
 
 	public class NSDate : NSObject
