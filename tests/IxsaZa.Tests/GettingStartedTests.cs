@@ -11,7 +11,7 @@ using Xunit;
 namespace IxsaZa.Tests
 {
 	/// <summary>
-	/// The program 002_gettingstarted, run on input lines as a user would run it.
+	/// The program gettingstarted, run on input lines as a user would run it.
 	/// </summary>
 	public class GettingStartedTests
 	{
