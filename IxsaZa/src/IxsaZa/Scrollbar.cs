@@ -43,7 +43,7 @@ namespace IxsaZa
 			}
 
 			[Export("scrollerAction:")]
-			public void selectionChanged(NSObject sender)
+			public void scrollerAction(NSObject sender)
 			{
 				Scrollbar scrollbar;
 				if (!this.owner.TryGetTarget(out scrollbar))
