@@ -33,9 +33,8 @@ namespace IxsaZa
 		public TextAlignment Alignment
 		{
 			get { return (TextAlignment)((NSTextField)this.Handle).Alignment; }
-			// The cast through int assumes TextAlignment uses the same numeric values as
-			// NSTextAlignment.
-			set { ((NSTextField)this.Handle).Alignment = (NSTextAlignment)(int)value; }
+			// The cast assumes TextAlignment uses the same numeric values as NSTextAlignment.
+			set { ((NSTextField)this.Handle).Alignment = (NSTextAlignment)value; }
 		}
 
 		public bool Enabled

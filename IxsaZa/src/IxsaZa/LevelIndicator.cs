@@ -96,31 +96,31 @@ namespace IxsaZa
 
 		public double MinValue
 		{
-			get { return (double)((NSLevelIndicator)Handle).MinValue; }
+			get { return ((NSLevelIndicator)Handle).MinValue; }
 			set { ((NSLevelIndicator)Handle).MinValue = value; }
 		}
 
 		public double MaxValue
 		{
-			get { return (double)((NSLevelIndicator)Handle).MaxValue; }
+			get { return ((NSLevelIndicator)Handle).MaxValue; }
 			set { ((NSLevelIndicator)Handle).MaxValue = value; }
 		}
 
 		public double CriticalValue
 		{
-			get { return (double)((NSLevelIndicator)Handle).CriticalValue; }
+			get { return ((NSLevelIndicator)Handle).CriticalValue; }
 			set { ((NSLevelIndicator)Handle).CriticalValue = value; }
 		}
 
 		public double WarningValue
 		{
-			get { return (double)((NSLevelIndicator)Handle).WarningValue; }
+			get { return ((NSLevelIndicator)Handle).WarningValue; }
 			set { ((NSLevelIndicator)Handle).WarningValue = value; }
 		}
 
 		public double Value
 		{
-			get { return (double)((NSLevelIndicator)Handle).DoubleValue; }
+			get { return ((NSLevelIndicator)Handle).DoubleValue; }
 			set { ((NSLevelIndicator)Handle).DoubleValue = value; }
 		}
 	}

@@ -30,31 +30,31 @@ namespace IxsaZa
 
 		public double MinValue
 		{
-			get { return (double)((NSProgressIndicator)Handle).MinValue; }
+			get { return ((NSProgressIndicator)Handle).MinValue; }
 			set { ((NSProgressIndicator)Handle).MinValue = value; }
 		}
 
 		public double MaxValue
 		{
-			get { return (double)((NSProgressIndicator)Handle).MaxValue; }
+			get { return ((NSProgressIndicator)Handle).MaxValue; }
 			set { ((NSProgressIndicator)Handle).MaxValue = value; }
 		}
 
 		public double Value
 		{
-			get { return (double)((NSProgressIndicator)Handle).DoubleValue; }
+			get { return ((NSProgressIndicator)Handle).DoubleValue; }
 			set { ((NSProgressIndicator)Handle).DoubleValue = value; }
 		}
 
 		public bool Intermediate
 		{
-			get { return (bool)((NSProgressIndicator)Handle).Indeterminate; }
+			get { return ((NSProgressIndicator)Handle).Indeterminate; }
 			set { ((NSProgressIndicator)Handle).Indeterminate = value; }
 		}
 
 		public bool DisplayedWhenStopped
 		{
-			get { return (bool)((NSProgressIndicator)Handle).IsDisplayedWhenStopped; }
+			get { return ((NSProgressIndicator)Handle).IsDisplayedWhenStopped; }
 			set { ((NSProgressIndicator)Handle).IsDisplayedWhenStopped = value; }
 		}
 

@@ -38,7 +38,7 @@ namespace IxsaZa
 
 		public double ScaleFactor
 		{
-			get { return (double)screen.BackingScaleFactor; }
+			get { return screen.BackingScaleFactor; }
 		}
 
 		public int Width

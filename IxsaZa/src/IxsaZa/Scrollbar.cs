@@ -129,7 +129,7 @@ namespace IxsaZa
 			// Skips the fraction update when the range is empty to avoid dividing by zero.
 			if (maximum != minimum)
 			{
-				((NSScroller)Handle).DoubleValue = (double)((value - minimum) * 1f / (maximum - minimum));
+				((NSScroller)Handle).DoubleValue = (value - minimum) * 1f / (maximum - minimum);
 				((NSScroller)Handle).SetNeedsDisplay();
 			}
 			OnValueChanged(setByUserInterface);
@@ -160,9 +160,9 @@ namespace IxsaZa
 				minimum = value;
 				if (maximum != minimum)
 				{
-					((NSScroller)Handle).DoubleValue = (double)((this.value - minimum) * 1f / (maximum - minimum));
+					((NSScroller)Handle).DoubleValue = (this.value - minimum) * 1f / (maximum - minimum);
 				}
-				((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
+				((NSScroller)Handle).KnobProportion = pageStep * 1f / (maximum - minimum + pageStep);
 				((NSScroller)Handle).Enabled = enabled && maximum > minimum;
 				((NSScroller)Handle).SetNeedsDisplay();
 			}
@@ -181,9 +181,9 @@ namespace IxsaZa
 				maximum = value;
 				if (maximum != minimum)
 				{
-					((NSScroller)Handle).DoubleValue = (double)((this.value - minimum) * 1f / (maximum - minimum));
+					((NSScroller)Handle).DoubleValue = (this.value - minimum) * 1f / (maximum - minimum);
 				}
-				((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
+				((NSScroller)Handle).KnobProportion = pageStep * 1f / (maximum - minimum + pageStep);
 				((NSScroller)Handle).Enabled = enabled && maximum > minimum;
 				((NSScroller)Handle).SetNeedsDisplay();
 			}
@@ -225,7 +225,7 @@ namespace IxsaZa
 				{
 					// Minimum and Maximum recompute KnobProportion likewise.
 					pageStep = value;
-					((NSScroller)Handle).KnobProportion = (nfloat)(pageStep * 1f / (maximum - minimum + pageStep));
+					((NSScroller)Handle).KnobProportion = pageStep * 1f / (maximum - minimum + pageStep);
 				}
 			}
 		}
