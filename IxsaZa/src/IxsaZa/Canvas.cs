@@ -91,8 +91,8 @@ namespace IxsaZa
 			[DllImport("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFill")]
 			extern static void RectFill(CGRect rect);
 
-			public NSViewEx(CGRect bounds, Canvas owner)
-				: base(bounds)
+			public NSViewEx(CGRect frameRect, Canvas owner)
+				: base(frameRect)
 			{
 				this.FocusRingType = NSFocusRingType.Default;
 				this.owner = new WeakReference<Canvas>(owner);

@@ -10,11 +10,11 @@ namespace IxsaZa
 	/// </summary>
 	public class SecureTextField: TextField
 	{
-		private class NSTextFieldEx : NSSecureTextField
+		private class NSSecureTextFieldEx : NSSecureTextField
 		{
 			private readonly WeakReference<SecureTextField> owner;
 
-			public NSTextFieldEx(CoreGraphics.CGRect frameRect, SecureTextField textField) : base(frameRect)
+			public NSSecureTextFieldEx(CoreGraphics.CGRect frameRect, SecureTextField textField) : base(frameRect)
 			{
 				owner = new WeakReference<SecureTextField>(textField);
 			}
@@ -48,7 +48,7 @@ namespace IxsaZa
 		{
 			// Assigning Handle after the base internal constructor is what makes this a secure
 			// field.
-			Handle = new NSTextFieldEx(new CoreGraphics.CGRect(x, y, width, height), this)
+			Handle = new NSSecureTextFieldEx(new CoreGraphics.CGRect(x, y, width, height), this)
 			{
 				BezelStyle = NSTextFieldBezelStyle.Square
 			};
