@@ -342,30 +342,30 @@ namespace IxsaZa
 
 			public override void DrawRect(CGRect dirtyRect)
 			{
-				var cg = NSGraphicsContext.CurrentContext;
-				if (cg != null)
+				var context = NSGraphicsContext.CurrentContext;
+				if (context != null)
 				{
 					// The state is restored after painting, so clip, transform or colour changes
 					// made by handlers do not affect the focus ring drawing.
-					cg.SaveGraphicsState();
+					context.SaveGraphicsState();
 
 					if (owner.TryGetTarget(out var c))
 					{
-						using (var gc = new GraphicsContext(cg, this.Frame.Size))
+						using (var gc = new GraphicsContext(context, this.Frame.Size))
 						{
 							c.OnPaint(gc);
 
 							// If painting switched the current context, the context AppKit
 							// supplied is put back before its state is restored.
 							var current = NSGraphicsContext.CurrentContext?.Handle;
-							if (cg.Handle != current)
+							if (context.Handle != current)
 							{
-								NSGraphicsContext.CurrentContext = cg;
+								NSGraphicsContext.CurrentContext = context;
 							}
 						}
 					}
 
-					cg.RestoreGraphicsState();
+					context.RestoreGraphicsState();
 
 					// The ring is drawn after the restore. The RingOnly style turns a fill of the
 					// full bounds into just the ring outline.
